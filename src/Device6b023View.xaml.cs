@@ -126,7 +126,11 @@ namespace FenleRix.Views
         protected override void DeviceTab_Changed(object sender, SelectionChangedEventArgs e)
         {
             base.DeviceTab_Changed(sender, e);
-            if (((TabItem)e.AddedItems[0]).Tag.ToString() == "SecondTabContent")
+            if (e.AddedItems.Count != 1 || !(e.AddedItems[0] is TabItem))
+            {
+                return;
+            }
+            if (((TabItem)e.AddedItems[0]).Tag?.ToString() == "SecondTabContent")
             {
                 // The side view is dimmed only on the second tab while point and scroll settings
                 // are disabled. Every other tab resets it to full opacity, so the dimming never
