@@ -314,7 +314,7 @@ namespace FenleRix.Views
                     gestureAction.Task = Task.ConvertFromPluginTask(deviceTask, matchingPluginTask);
                     
                     // We will override ID from core when switching to another app profile to make sure core does not use ID from app profile
-                    gestureAction.Id = (from ag in this.CoreWindow.CoreModel.Defaults.ActionGroups where (ag.Actions.FirstOrDefault((t) => t.TaskId == deviceTask.TaskId) != null) select ag.Id).FirstOrDefault() ?? (string)deviceTask.TaskClass;
+                    gestureAction.Id = (from ag in this.CoreWindow.CoreModel.Defaults.ActionGroups where (ag.Actions.FirstOrDefault((t) => t.TaskId == deviceTask.TaskId) != null) select ag.Id).FirstOrDefault() ?? deviceTask.TaskClass;
 
                     updatedThumbwheel = true;
                 }
@@ -396,12 +396,12 @@ namespace FenleRix.Views
                             
                             if (reassignedAllControlIds)
                             {
-                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, (ushort)0x1b04, 0x0000);
+                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, 0x1b04, 0x0000);
                             }
                             
                             if (reassignedThumbwheelTask)
                             {
-                                  PostToMgr.SendFeatureSettingsChange(this.DeviceId, (ushort)0x2150, 0x0000);
+                                  PostToMgr.SendFeatureSettingsChange(this.DeviceId, 0x2150, 0x0000);
                             }
                         }
                         else
@@ -411,12 +411,12 @@ namespace FenleRix.Views
 
                             if (reassignedAllControlIds)
                             {
-                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, (ushort)0x1b04, 0x0000, guid);
+                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, 0x1b04, 0x0000, guid);
                             }
                             
                             if (reassignedThumbwheelTask)
                             {
-                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, (ushort)0x2150, 0x0000, guid);
+                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, 0x2150, 0x0000, guid);
                             }
                         }
                     }
