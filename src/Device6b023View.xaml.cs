@@ -90,7 +90,7 @@ namespace FenleRix.Views
             IsPluginEnabledDevice = true;
 
             // A non-empty profile guid puts the view in app profile mode.
-            this.InAppProfile = String.IsNullOrEmpty(GetProfileGuid()) ? false : true;
+            this.InAppProfile = !String.IsNullOrEmpty(GetProfileGuid());
         }
 
 
