@@ -233,7 +233,6 @@ namespace FenleRix.Views
             {
                 Device deviceModel = DeviceModel.Device;
 
-                string profileGuid = "9ce6ef53-2501-4ecc-93fe-06a076b1695e";
                 string pluginGuid = string.Empty;
 
                 // asks for plugin default task override for the current app profile
@@ -250,8 +249,7 @@ namespace FenleRix.Views
                     // it.
                     if (CoreWindow.Actual.PluginManifestScanner.IsPluginSupportedApplicationForDevice(DeviceId, pluginGuid))
                     {
-                        profileGuid = pluginGuid;
-                        MergePluginProfileSettings(deviceModel, profileGuid);
+                        MergePluginProfileSettings(deviceModel, pluginGuid);
                     }
                 }
             }
