@@ -360,7 +360,7 @@ namespace FenleRix.Views
 
                 // Everything below, including the thumbwheel step, runs only when the device has
                 // feature 0x1b04.
-                Feature feature = pluginDevice.Features.FirstOrDefault((f) => (f.FeatureId == 0x1b04));
+                Feature feature = pluginDevice.Features.FirstOrDefault((f) => (f.FeatureId == _customGestureFeatureId));
                 if (feature != null)
                 {
                     // use matching plugin name to identify which plugin this app supports
@@ -394,7 +394,7 @@ namespace FenleRix.Views
                             
                             if (reassignedAllControlIds)
                             {
-                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, 0x1b04, 0x0000);
+                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, _customGestureFeatureId, 0x0000);
                             }
                             
                             if (reassignedThumbwheelTask)
@@ -409,7 +409,7 @@ namespace FenleRix.Views
 
                             if (reassignedAllControlIds)
                             {
-                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, 0x1b04, 0x0000, guid);
+                                 PostToMgr.SendFeatureSettingsChange(this.DeviceId, _customGestureFeatureId, 0x0000, guid);
                             }
                             
                             if (reassignedThumbwheelTask)
